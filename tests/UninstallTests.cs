@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using NUnit.Framework;
+
+namespace pcFact.Upgrade.Tests
+{
+    [TestFixture]
+    public class UninstallTests
+    {
+        private string programFiles;
+        private string savedVariable;
+
+        [SetUp]
+        public void SetUp()
+        {
+            programFiles = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(programFiles);
+            savedVariable = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
+            Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Environment.SetEnvironmentVariable("ProgramFiles(x86)", savedVariable);
+            Directory.Delete(programFiles, true);
+        }
+
+        [Test]
+        public void FindUninstallFindsTheUninstallerUnderProgramFilesX86()
+        {
+            string oldVersion = Path.Combine(programFiles, "pcFact 2000");
+            Directory.CreateDirectory(oldVersion);
+            string uninstaller = Path.Combine(oldVersion, "unwise.exe");
+            File.WriteAllText(uninstaller, "");
+
+            FileInfo found = MainForm.FindUninstall();
+
+            Assert.IsNotNull(found);
+            Assert.AreEqual(uninstaller, found.FullName);
+        }
+
+        [Test]
+        public void FindUninstallOfAFolderWithoutTheUninstallerOrOfNoPathIsNull()
+        {
+            Assert.IsNull(MainForm.FindUninstall(programFiles));
+            Assert.IsNull(MainForm.FindUninstall(""));
+        }
+    }
+}
