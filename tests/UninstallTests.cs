@@ -41,6 +41,26 @@ namespace pcFact.Upgrade.Tests
         }
 
         [Test]
+        public void TheFormRunsTheUninstallerBeforeItShows()
+        {
+            string oldVersion = Path.Combine(programFiles, "pcFact 2000");
+            Directory.CreateDirectory(oldVersion);
+            string standIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../stubs/unwise.exe");
+            File.Copy(standIn, Path.Combine(oldVersion, "unwise.exe"));
+            File.WriteAllText(Path.Combine(oldVersion, "INSTALL.LOG"), "old.dll\nold.txt\n");
+            File.WriteAllText(Path.Combine(oldVersion, "old.dll"), "");
+            File.WriteAllText(Path.Combine(oldVersion, "old.txt"), "");
+            File.WriteAllText(Path.Combine(oldVersion, "kept.txt"), "");
+
+            using (new MainForm(MainForm.FindUninstall()))
+            {
+                Assert.IsFalse(File.Exists(Path.Combine(oldVersion, "old.dll")));
+                Assert.IsFalse(File.Exists(Path.Combine(oldVersion, "old.txt")));
+                Assert.IsTrue(File.Exists(Path.Combine(oldVersion, "kept.txt")));
+            }
+        }
+
+        [Test]
         public void FindUninstallOfAFolderWithoutTheUninstallerOrOfNoPathIsNull()
         {
             Assert.IsNull(MainForm.FindUninstall(programFiles));
