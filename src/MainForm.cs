@@ -263,10 +263,19 @@ namespace pcFact.Upgrade
                 {
                     uninstallProc.StartInfo.Verb = "runas";
                 }
-                uninstallProc.Start();
-                // Blocks until the uninstaller exits. When called from the constructor, this
-                // happens before the form is shown.
-                uninstallProc.WaitForExit();
+                try
+                {
+                    uninstallProc.Start();
+                    // Blocks until the uninstaller exits. When called from the constructor, this
+                    // happens before the form is shown.
+                    uninstallProc.WaitForExit();
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // The uninstaller could not be started, e.g. the elevation prompt was declined:
+                    // the uninstall is skipped.
+                }
+                uninstallProc.Dispose();
             }
         }
     }

@@ -61,6 +61,17 @@ namespace pcFact.Upgrade.Tests
         }
 
         [Test]
+        public void TheFormOpensWhenTheUninstallerCannotBeStarted()
+        {
+            string oldVersion = Path.Combine(programFiles, "pcFact 2000");
+            Directory.CreateDirectory(oldVersion);
+            // A file without its run bit is refused at the start, as a declined elevation prompt is.
+            File.WriteAllText(Path.Combine(oldVersion, "unwise.exe"), "");
+
+            Assert.DoesNotThrow(() => new MainForm(MainForm.FindUninstall()).Dispose());
+        }
+
+        [Test]
         public void FindUninstallOfAFolderWithoutTheUninstallerOrOfNoPathIsNull()
         {
             Assert.IsNull(MainForm.FindUninstall(programFiles));
