@@ -147,13 +147,15 @@ namespace pcFact.Upgrade
         {
             try
             {
-                Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, "");
-                Microsoft.Win32.RegistryKey appKey = LocalMachine.OpenSubKey(@"Software\Lanvafen\pcFact\Settings", true);
-                // The value is written only if the settings key already exists. All failures are
-                // ignored.
-                if (appKey != null)
+                using (Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, ""))
+                using (Microsoft.Win32.RegistryKey appKey = LocalMachine.OpenSubKey(@"Software\Lanvafen\pcFact\Settings", true))
                 {
-                    appKey.SetValue("ExportDir", path.FullName);
+                    // The value is written only if the settings key already exists. All failures are
+                    // ignored.
+                    if (appKey != null)
+                    {
+                        appKey.SetValue("ExportDir", path.FullName);
+                    }
                 }
             }
             catch (Exception)
@@ -165,15 +167,17 @@ namespace pcFact.Upgrade
             DirectoryInfo result = null;
             try
             {
-                Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, "");
-                Microsoft.Win32.RegistryKey appKey = LocalMachine.OpenSubKey(@"Software\Lanvafen\pcFact\Settings");
-                if (appKey != null)
+                using (Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, ""))
+                using (Microsoft.Win32.RegistryKey appKey = LocalMachine.OpenSubKey(@"Software\Lanvafen\pcFact\Settings"))
                 {
-                    // A missing ExportDir value throws here, and the result becomes null.
-                    string oPath = appKey.GetValue("ExportDir").ToString();
-                    if (!String.IsNullOrEmpty(oPath))
+                    if (appKey != null)
                     {
-                        result = new DirectoryInfo(oPath);
+                        // A missing ExportDir value throws here, and the result becomes null.
+                        string oPath = appKey.GetValue("ExportDir").ToString();
+                        if (!String.IsNullOrEmpty(oPath))
+                        {
+                            result = new DirectoryInfo(oPath);
+                        }
                     }
                 }
             }
@@ -190,21 +194,23 @@ namespace pcFact.Upgrade
             string unPath="";
             try
             {
-                Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
-                Microsoft.Win32.RegistryKey productKey = LocalMachine.OpenSubKey(path);
-                if (productKey != null)
+                using (Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, ""))
+                using (Microsoft.Win32.RegistryKey productKey = LocalMachine.OpenSubKey(path))
                 {
-                    // A missing value makes ToString throw, and the catch then returns null.
-                    us = productKey.GetValue("UninstallString").ToString();
-                    if (!String.IsNullOrEmpty(us))
+                    if (productKey != null)
                     {
-                        string[] parts = us.Split(' ');
-                        // Only exactly two space-separated parts are accepted. A quoted path or a
-                        // path with spaces gives more parts, so no uninstaller is found.
-                        if (parts.Length == 2)
+                        // A missing value makes ToString throw, and the catch then returns null.
+                        us = productKey.GetValue("UninstallString").ToString();
+                        if (!String.IsNullOrEmpty(us))
                         {
-                            unPath = parts[0];
-                            uninst = new FileInfo(unPath);
+                            string[] parts = us.Split(' ');
+                            // Only exactly two space-separated parts are accepted. A quoted path or a
+                            // path with spaces gives more parts, so no uninstaller is found.
+                            if (parts.Length == 2)
+                            {
+                                unPath = parts[0];
+                                uninst = new FileInfo(unPath);
+                            }
                         }
                     }
                 }
