@@ -147,8 +147,8 @@ namespace pcFact.Upgrade
         {
             try
             {
-                using (Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, ""))
-                using (Microsoft.Win32.RegistryKey appKey = LocalMachine.OpenSubKey(@"Software\Lanvafen\pcFact\Settings", true))
+                using (Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, ""))
+                using (Microsoft.Win32.RegistryKey appKey = currentUser.OpenSubKey(@"Software\Lanvafen\pcFact\Settings", true))
                 {
                     // The value is written only if the settings key already exists. All failures are
                     // ignored.
@@ -167,8 +167,8 @@ namespace pcFact.Upgrade
             DirectoryInfo result = null;
             try
             {
-                using (Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, ""))
-                using (Microsoft.Win32.RegistryKey appKey = LocalMachine.OpenSubKey(@"Software\Lanvafen\pcFact\Settings"))
+                using (Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, ""))
+                using (Microsoft.Win32.RegistryKey appKey = currentUser.OpenSubKey(@"Software\Lanvafen\pcFact\Settings"))
                 {
                     if (appKey != null)
                     {
@@ -194,8 +194,8 @@ namespace pcFact.Upgrade
             string unPath="";
             try
             {
-                using (Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, ""))
-                using (Microsoft.Win32.RegistryKey productKey = LocalMachine.OpenSubKey(path))
+                using (Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, ""))
+                using (Microsoft.Win32.RegistryKey productKey = localMachine.OpenSubKey(path))
                 {
                     if (productKey != null)
                     {
