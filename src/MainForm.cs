@@ -79,12 +79,12 @@ namespace pcFact.Upgrade
         public static DirectoryInfo FindVirtualDirectory(string originalPath)
         {
             DirectoryInfo result=null;
-            string v=Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            if(!v.EndsWith("\\"))
+            string virtualStore=Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            if(!virtualStore.EndsWith("\\"))
             {
-                v += "\\";
+                virtualStore += "\\";
             }
-            v += "VirtualStore";
+            virtualStore += "VirtualStore";
             int i = originalPath.IndexOf(":\\");
             if(i>0)
             {
@@ -93,7 +93,7 @@ namespace pcFact.Upgrade
                 // unchanged.
                 originalPath = originalPath.Substring(i + 1);
             }
-            result = new DirectoryInfo(String.Format("{0}{1}", v, originalPath));
+            result = new DirectoryInfo(String.Format("{0}{1}", virtualStore, originalPath));
             return result;
         }
         public static void CopyPCFactFiles(DirectoryInfo source, DirectoryInfo target)
@@ -173,10 +173,10 @@ namespace pcFact.Upgrade
                     if (appKey != null)
                     {
                         // A missing ExportDir value throws here, and the result becomes null.
-                        string oPath = appKey.GetValue("ExportDir").ToString();
-                        if (!String.IsNullOrEmpty(oPath))
+                        string oldPath = appKey.GetValue("ExportDir").ToString();
+                        if (!String.IsNullOrEmpty(oldPath))
                         {
-                            result = new DirectoryInfo(oPath);
+                            result = new DirectoryInfo(oldPath);
                         }
                     }
                 }
@@ -190,7 +190,7 @@ namespace pcFact.Upgrade
         public static FileInfo FindUninstallReg(string path)
         {
             FileInfo uninst=null;
-            string us="";
+            string uninstallString="";
             string unPath="";
             try
             {
@@ -200,10 +200,10 @@ namespace pcFact.Upgrade
                     if (productKey != null)
                     {
                         // A missing value makes ToString throw, and the catch then returns null.
-                        us = productKey.GetValue("UninstallString").ToString();
-                        if (!String.IsNullOrEmpty(us))
+                        uninstallString = productKey.GetValue("UninstallString").ToString();
+                        if (!String.IsNullOrEmpty(uninstallString))
                         {
-                            string[] parts = us.Split(' ');
+                            string[] parts = uninstallString.Split(' ');
                             // Only exactly two space-separated parts are accepted. A quoted path or a
                             // path with spaces gives more parts, so no uninstaller is found.
                             if (parts.Length == 2)
