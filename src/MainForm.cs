@@ -191,7 +191,6 @@ namespace pcFact.Upgrade
         {
             FileInfo uninst=null;
             string uninstallString="";
-            string unPath="";
             try
             {
                 using (Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, ""))
@@ -208,8 +207,7 @@ namespace pcFact.Upgrade
                             // path with spaces gives more parts, so no uninstaller is found.
                             if (parts.Length == 2)
                             {
-                                unPath = parts[0];
-                                uninst = new FileInfo(unPath);
+                                uninst = new FileInfo(parts[0]);
                             }
                         }
                     }
@@ -243,9 +241,7 @@ namespace pcFact.Upgrade
             DirectoryInfo dir = new DirectoryInfo(path);
             if (dir.Exists)
             {
-                string testPath;
-                testPath = path + "unwise.exe";
-                FileInfo test = new FileInfo(testPath);
+                FileInfo test = new FileInfo(path + "unwise.exe");
                 if (test.Exists)
                 {
                     uninst = test;
